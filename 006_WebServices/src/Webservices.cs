@@ -84,10 +84,9 @@ namespace WebServices
                     // quantity.
                     sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString() + "\",\"" + dr[2].ToString() + "\"");
                 }
-                // The file is written as PurchaseOrder.CSV and attached as PurchaseOrder.csv.
-                // Windows file names ignore case, so both name the same file, and each order
-                // overwrites it.
-                File.WriteAllText("C:\\Users\\Public\\Documents\\Rallerel\\Data\\PurchaseOrder.CSV", sb.ToString());
+                // The file is written and attached under the same name, PurchaseOrder.csv, and
+                // each order overwrites it.
+                File.WriteAllText("C:\\Users\\Public\\Documents\\Rallerel\\Data\\PurchaseOrder.csv", sb.ToString());
                 try
                 {
                     isOkToStore = true;
@@ -136,7 +135,7 @@ namespace WebServices
                 {
                     sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString() + "\",\"" + dr[2].ToString() + "\"");
                 }
-                File.WriteAllText("C:\\Users\\Public\\Documents\\Rallerel\\Data\\PurchaseOrder.CSV", sb.ToString());
+                File.WriteAllText("C:\\Users\\Public\\Documents\\Rallerel\\Data\\PurchaseOrder.csv", sb.ToString());
                 try
                 {
                     emailResult = emailOrder(emailAddress, emailCcAddress, emailSubjectLine, emailBodyText, @"C:\Users\Public\Documents\Rallerel\Data\PurchaseOrder.csv", useSsl, emailPort);
@@ -644,38 +643,17 @@ namespace WebServices
     {
         public static void Save( this MailMessage Message, string FileName)
         {
-            // get content type info
-            Assembly assembly = typeof(SmtpClient).Assembly;
-            // MailWriter and the Send and Close members used below are non-public parts of
-            // System.Net.Mail reached by reflection. If they are absent, GetType, GetConstructor
-            // or GetMethod returns null and the next call throws NullReferenceException.
-            Type types = assembly.GetType( "System.Net.Mail.MailWriter");
-
-            // create new file
-            using (FileStream fs = new FileStream(FileName, FileMode.Create))
-            {
-                // create file with passed-in stream
-                ConstructorInfo contructor = types
-                    .GetConstructor(
-                        BindingFlags.Instance | BindingFlags.NonPublic, null,
-                        new [] { typeof(Stream) }, null );
-
-                object mailWriter = contructor.Invoke(new object[] { fs });
-
-                MethodInfo sendMethod = typeof( MailMessage).GetMethod( "Send", BindingFlags.NonPublic | BindingFlags.Instance);
-                    sendMethod.Invoke(
-                         Message,
-                            BindingFlags.Instance | BindingFlags.NonPublic, null,
-                            new[] { mailWriter, true }, null);
-
-                // close the file
-                MethodInfo closeMethod = mailWriter.GetType().GetMethod("Close", BindingFlags.Instance | BindingFlags.NonPublic);
-
-                // Close flushes the MailWriter into the FileStream, so it must run inside the
-                // using block before the stream is disposed. Reversing the two leaves a truncated
-                // or empty .eml file.
-                closeMethod.Invoke(mailWriter, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { }, null);
-            }
+            // SmtpClient writes the message as an .eml file of its own naming into a pickup
+            // folder; that file is then moved to FileName, replacing any earlier one.
+            string pickupFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(pickupFolder);
+            SmtpClient client = new SmtpClient();
+            client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+            client.PickupDirectoryLocation = pickupFolder;
+            client.Send(Message);
+            File.Delete(FileName);
+            File.Move(Directory.GetFiles(pickupFolder)[0], FileName);
+            Directory.Delete(pickupFolder);
         }
    }
 }
