@@ -239,6 +239,8 @@ namespace WebServices
                 string s = Convert.ToString(ex);
                 isOkToStore = false;
             }
+            // Closing the attachment lets the next order write the CSV again.
+            message.Attachments.Dispose();
             return returnResult;
         }
 
