@@ -227,7 +227,9 @@ namespace DataModel
             string filename = "Locale" + countryId + ".xml";
             if (System.IO.File.Exists(System.IO.Path.Combine(appPath, filename)))
             {
-                XmlTextReader reader = new XmlTextReader(System.IO.Path.Combine(appPath, filename));
+                // The file goes in as a stream: a path given to XmlTextReader is taken as a URL, whose
+                // backslashes would become folder separators.
+                XmlTextReader reader = new XmlTextReader(System.IO.File.OpenRead(System.IO.Path.Combine(appPath, filename)));
                 // With the resolver switched off, DTDs and external entities in the file are not
                 // fetched.
                 reader.XmlResolver = null;
@@ -477,7 +479,9 @@ namespace DataModel
 
 
 
-            XmlTextReader reader = new XmlTextReader(filename);
+            // As in ReadMenuText the file goes in as a stream. A missing file gives an empty stream,
+            // whose first Read throws inside the try below.
+            XmlTextReader reader = new XmlTextReader(File.Exists(filename) ? (Stream)File.OpenRead(filename) : Stream.Null);
             reader.XmlResolver = null;
 
             try
