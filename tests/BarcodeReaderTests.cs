@@ -63,8 +63,7 @@ namespace Tests
             rallerel.LocateReader();
 
             Assert.True(rallerel.IsNewReaderPort);
-            RallerelInterface restarted = new RallerelInterface();
-            restarted.FetchSettings();
+            RallerelInterface restarted = TestSystem.Restarted();
             Assert.Equal("0", restarted.BarcodeReaderPort);
         }
     }

@@ -10,13 +10,6 @@ namespace Tests
 {
     public class DataModelTests
     {
-        private static RallerelInterface Restarted()
-        {
-            RallerelInterface rallerel = new RallerelInterface();
-            rallerel.FetchSettings();
-            return rallerel;
-        }
-
         [Fact]
         public void SetUpFreshSystem_CreatesTheFoldersAndDefaultSettings()
         {
@@ -49,7 +42,7 @@ namespace Tests
 
             rallerel.setUpFreshSystem();
 
-            Assert.Equal("777", Restarted().CustomerNumber);
+            Assert.Equal("777", TestSystem.Restarted().CustomerNumber);
         }
 
         [Fact]
@@ -68,7 +61,7 @@ namespace Tests
             rallerel.UseOpticonReader = true;
             rallerel.IsFileListenerEnabled = false;
 
-            RallerelInterface restarted = Restarted();
+            RallerelInterface restarted = TestSystem.Restarted();
             Assert.Equal("/srv/orders", restarted.FileStorePath);
             Assert.Equal("6", restarted.BarcodeReaderPort);
             Assert.Equal("10001", restarted.CustomerNumber);
@@ -87,7 +80,7 @@ namespace Tests
             TestSystem.Fresh();
             File.WriteAllText(Path.Combine(TestSystem.AppFolder, "settings.txt"), "LICENCE\n/srv/orders\n7\n999");
 
-            RallerelInterface restarted = Restarted();
+            RallerelInterface restarted = TestSystem.Restarted();
 
             Assert.Equal("LICENCE/srv/orders7999", restarted.tbLicenseCode);
             Assert.Equal("C:\\Users\\Public\\Documents\\Rallerel\\Data", restarted.FileStorePath);

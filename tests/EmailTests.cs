@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -21,17 +20,6 @@ namespace Tests
     {
         private const string OrderCsv = @"C:\Users\Public\Documents\Rallerel\Data\PurchaseOrder.csv";
 
-        private static DataTable Order()
-        {
-            DataTable order = new DataTable();
-            order.Columns.Add("ItemCode");
-            order.Columns.Add("Description");
-            order.Columns.Add("Quantity");
-            order.Rows.Add("T-1001", "Acrylic tooth", "4");
-            order.Rows.Add("N-5001", "Resin", "1");
-            return order;
-        }
-
         private static string Text(MimePart part)
         {
             using (StreamReader reader = new StreamReader(part.Content.Open()))
@@ -44,7 +32,7 @@ namespace Tests
             RallerelInterface rallerel = new RallerelInterface();
             using (SmtpSink server = new SmtpSink())
             {
-                string outcome = rallerel.CreateAndEmailOrder(Order(), "10001", "PO-90", "\"Harbour\",\"12 Harbour Road\"", "\"Harbour\",\"Dock Lane\"",
+                string outcome = rallerel.CreateAndEmailOrder(TestSystem.Order(), "10001", "PO-90", "\"Harbour\",\"12 Harbour Road\"", "\"Harbour\",\"Dock Lane\"",
                     "orders@supplier.example", "lab@harbour.example", "Order PO-90", "Please supply", false, server.Port);
 
                 Assert.Equal("Order Placed - ", outcome);
@@ -73,7 +61,7 @@ namespace Tests
         {
             using (SmtpSink server = new SmtpSink())
             {
-                new RallerelInterface().CreateAndEmailOrder(Order(), "10001", "PO-91", "", "", "orders@supplier.example", cc, "Order", "Body", false, server.Port);
+                new RallerelInterface().CreateAndEmailOrder(TestSystem.Order(), "10001", "PO-91", "", "", "orders@supplier.example", cc, "Order", "Body", false, server.Port);
 
                 Assert.Empty(server.Received.Single().Cc);
             }
@@ -89,7 +77,7 @@ namespace Tests
             RallerelInterface rallerel = new RallerelInterface();
             rallerel.IsOkToStore = true;
 
-            string outcome = rallerel.CreateAndEmailOrder(Order(), "10001", "PO-92", "", "", "orders@supplier.example", "", "Order", "Body", false, closedPort);
+            string outcome = rallerel.CreateAndEmailOrder(TestSystem.Order(), "10001", "PO-92", "", "", "orders@supplier.example", "", "Order", "Body", false, closedPort);
 
             Assert.Equal("Order Placed - ", outcome);
             Assert.False(rallerel.EmailResult);

@@ -48,8 +48,7 @@ namespace Tests
 
             rallerel.tbLicenseCode = code;
 
-            RallerelInterface restarted = new RallerelInterface();
-            restarted.FetchSettings();
+            RallerelInterface restarted = TestSystem.Restarted();
             Assert.Equal(code, restarted.tbLicenseCode);
             Assert.Equal("654321", restarted.CustomerNumber);
         }
@@ -61,8 +60,7 @@ namespace Tests
 
             Assert.Throws<ArgumentOutOfRangeException>(() => rallerel.tbLicenseCode = new string('a', 33));
 
-            RallerelInterface restarted = new RallerelInterface();
-            restarted.FetchSettings();
+            RallerelInterface restarted = TestSystem.Restarted();
             Assert.Equal("", restarted.tbLicenseCode);
             Assert.Equal("12345", restarted.CustomerNumber);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using InterfaceLogic;
 using Xunit;
@@ -33,6 +34,30 @@ namespace Tests
             rallerel.setUpFreshSystem();
             rallerel.FetchSettings();
             return rallerel;
+        }
+
+        /// <summary>
+        /// A new RallerelInterface that has read the settings, as after a restart of the front end.
+        /// </summary>
+        public static RallerelInterface Restarted()
+        {
+            RallerelInterface rallerel = new RallerelInterface();
+            rallerel.FetchSettings();
+            return rallerel;
+        }
+
+        /// <summary>
+        /// An order table as the front end hands it on: item code, description, quantity.
+        /// </summary>
+        public static DataTable Order()
+        {
+            DataTable order = new DataTable();
+            order.Columns.Add("ItemCode");
+            order.Columns.Add("Description");
+            order.Columns.Add("Quantity");
+            order.Rows.Add("T-1001", "Acrylic tooth", "4");
+            order.Rows.Add("N-5001", "Resin", "1");
+            return order;
         }
 
         public static string NewFolder()

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -48,17 +47,6 @@ namespace Tests
             Assert.True(rallerel.btnFetchCustomerData(account, folder));
             Assert.True(rallerel.ReadCustomerData(folder));
             return rallerel;
-        }
-
-        private static DataTable Order()
-        {
-            DataTable order = new DataTable();
-            order.Columns.Add("ItemCode");
-            order.Columns.Add("Description");
-            order.Columns.Add("Quantity");
-            order.Rows.Add("T-1001", "Acrylic tooth", "4");
-            order.Rows.Add("N-5001", "Resin", "1");
-            return order;
         }
 
         [Fact]
@@ -145,7 +133,7 @@ namespace Tests
             RallerelInterface rallerel = new RallerelInterface();
             Guid order = Guid.NewGuid();
 
-            string outcome = rallerel.CreateAndPostOrder(order, Order(), "10001", "PO-77", "{" + MainLab + "}", "{" + Warehouse + "}", false);
+            string outcome = rallerel.CreateAndPostOrder(order, TestSystem.Order(), "10001", "PO-77", "{" + MainLab + "}", "{" + Warehouse + "}", false);
 
             Assert.StartsWith("Order Placed - ", outcome);
             Assert.True(rallerel.WebServiceResult);
@@ -165,7 +153,7 @@ namespace Tests
             RallerelInterface rallerel = new RallerelInterface();
             Guid order = Guid.NewGuid();
 
-            Assert.StartsWith("Order Placed - ", rallerel.CreateAndPostOrder(order, Order(), "10001", "PO-78", MainLab, MainLab, true));
+            Assert.StartsWith("Order Placed - ", rallerel.CreateAndPostOrder(order, TestSystem.Order(), "10001", "PO-78", MainLab, MainLab, true));
 
             Assert.True(rallerel.WebServiceResult);
             Assert.False(rallerel.IsOkToStore);
@@ -178,9 +166,9 @@ namespace Tests
         {
             RallerelInterface rallerel = new RallerelInterface();
             Guid order = Guid.NewGuid();
-            rallerel.CreateAndPostOrder(Guid.NewGuid(), Order(), "10001", "PO-79", MainLab, MainLab, false);
+            rallerel.CreateAndPostOrder(Guid.NewGuid(), TestSystem.Order(), "10001", "PO-79", MainLab, MainLab, false);
 
-            Assert.StartsWith("Exception Thrown when creating order.", rallerel.CreateAndPostOrder(order, Order(), "99999", "PO-79", MainLab, MainLab, false));
+            Assert.StartsWith("Exception Thrown when creating order.", rallerel.CreateAndPostOrder(order, TestSystem.Order(), "99999", "PO-79", MainLab, MainLab, false));
 
             Assert.False(rallerel.WebServiceResult);
             Assert.False(File.Exists(Path.Combine(service.DataFolder, "baskets", order + ".xml")));
