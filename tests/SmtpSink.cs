@@ -51,7 +51,7 @@ namespace Tests
                             {
                                 writer.WriteLine("354 End with a line holding a dot");
                                 StringBuilder data = new StringBuilder();
-                                for (line = reader.ReadLine(); line != "."; line = reader.ReadLine())
+                                for (line = reader.ReadLine(); line != null && line != "."; line = reader.ReadLine())
                                     data.Append(line.StartsWith(".") ? line.Substring(1) : line).Append("\r\n");
                                 lock (Received) Received.Add(MimeMessage.Load(new MemoryStream(Encoding.ASCII.GetBytes(data.ToString()))));
                                 writer.WriteLine("250 Queued");

@@ -43,6 +43,7 @@ namespace DSDWebCommerceService
                     try { Answer(listener.GetContext(), dataFolder); }
                     catch (HttpListenerException) { }
                     catch (ObjectDisposedException) { }
+                    catch (IOException) { }
                 }
             });
             worker.IsBackground = true;
