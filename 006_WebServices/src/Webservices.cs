@@ -479,7 +479,11 @@ namespace WebServices
                 if (File.Exists(Path.Combine(path, "user.xml")))
                 {
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(Path.Combine(path, "user.xml"));
+                    // Handed over as a stream: given a path, XmlDocument takes it as a URL and turns
+                    // backslashes in folder names into separators. Closed at once, since the next
+                    // fetch moves user.xml aside.
+                    using (Stream stream = File.OpenRead(Path.Combine(path, "user.xml")))
+                        doc.Load(stream);
                     // "/Customer" matches only a root element named Customer in no namespace. Any
                     // other root gives an empty list, and the method still returns true with no
                     // addresses.
