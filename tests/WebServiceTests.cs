@@ -34,11 +34,22 @@ namespace Tests
         private const string MainLab = "0b8e7d6c-5a4f-4e3d-8c2b-1a0f9e8d7c22";
         private const string Warehouse = "9a8b7c6d-1e2f-4a3b-8c4d-5e6f7a8b9c33";
         private readonly ServiceFixture service;
-        private readonly string folder = TestSystem.NewFolder();
+        private readonly string folder;
 
+        /// <summary>
+        /// Each test starts from a fresh system with an empty data folder, the folder the front end passes.
+        /// </summary>
         public WebServiceTests(ServiceFixture service)
         {
             this.service = service;
+            if (Directory.Exists(TestSystem.DataFolder)) Directory.Delete(TestSystem.DataFolder, true);
+            folder = TestSystem.Fresh().FileStorePath;
+        }
+
+        // XDocument.Load takes a path as a URL, so the data folder's file is handed over as text.
+        private XElement Root(string file)
+        {
+            return XDocument.Parse(File.ReadAllText(Path.Combine(folder, file))).Root;
         }
 
         private RallerelInterface Customer(string account)
@@ -56,10 +67,10 @@ namespace Tests
             Assert.True(rallerel.btnFetchCustomerData("10002", folder));
             Assert.True(rallerel.btnFetchCustomerData("10001", folder));
 
-            Assert.Equal("10001", XDocument.Load(Path.Combine(folder, "user.xml")).Root.Attribute("CustAccount").Value);
-            Assert.Equal("10002", XDocument.Load(Path.Combine(folder, "userBak.xml")).Root.Attribute("CustAccount").Value);
+            Assert.Equal("10001", Root("user.xml").Attribute("CustAccount").Value);
+            Assert.Equal("10002", Root("userBak.xml").Attribute("CustAccount").Value);
             Assert.False(rallerel.btnFetchCustomerData("99999", folder));
-            Assert.Equal("10001", XDocument.Load(Path.Combine(folder, "user.xml")).Root.Attribute("CustAccount").Value);
+            Assert.Equal("10001", Root("user.xml").Attribute("CustAccount").Value);
         }
 
         [Fact]
@@ -118,10 +129,10 @@ namespace Tests
 
             Assert.True(rallerel.btnFetchCatalogue("CAT2026", folder));
 
-            XElement catalogue = XDocument.Load(Path.Combine(folder, "cat.xml")).Root;
+            XElement catalogue = Root("cat.xml");
             Assert.Equal("CAT2026", catalogue.Attribute("CatalogueID").Value);
             Assert.Equal(4, catalogue.Elements("Product").Count());
-            Assert.Equal("OLD", XDocument.Load(Path.Combine(folder, "catBak.xml")).Root.Attribute("CatalogueID").Value);
+            Assert.Equal("OLD", Root("catBak.xml").Attribute("CatalogueID").Value);
             Assert.False(rallerel.CatalogueDataPresent(folder));
             File.WriteAllText(Path.Combine(folder, "ToothSku.xml"), "<ToothSku />");
             Assert.True(rallerel.CatalogueDataPresent(folder));
