@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Linq;
 using InterfaceLogic;
 using Xunit;
@@ -94,7 +96,8 @@ namespace Tests
         {
             RallerelInterface rallerel = TestSystem.Fresh();
             foreach (string file in Directory.GetFiles(TestSystem.AppFolder, "Locale*.xml")) File.Delete(file);
-            File.WriteAllText(Path.Combine(TestSystem.AppFolder, "LocaleEN.xml"), "<RALLEREL_MENU_FILE />");
+            File.WriteAllText(Path.Combine(TestSystem.AppFolder, "LocaleEN.xml"),
+                "<RALLEREL_MENU_FILE><MainScreenTable /><MyAccountTable><TEXT001>Account</TEXT001></MyAccountTable></RALLEREL_MENU_FILE>");
             File.WriteAllText(Path.Combine(TestSystem.AppFolder, "orders.xml"), "<orders />");
             File.WriteAllText(Path.Combine(TestSystem.AppFolder, "LocaleFR.xml"),
                 "<RALLEREL_MENU_FILE>\n" +
@@ -117,6 +120,11 @@ namespace Tests
             Assert.Equal("Historique", menu.Tables["OrderHistoryTable"].Rows[3]["Text"]);
             Assert.Equal("Mon compte", menu.Tables["MyAccountTable"].Rows[49]["Text"]);
             Assert.Equal(new[] { 0, 0, 0, 0, 0 }, rallerel.GetMenuText("DE").Tables.Cast<DataTable>().Select(table => table.Rows.Count));
+            // A self-closing region gives no rows, and the regions after it are still read.
+            Task<DataSet> english = Task.Run(() => rallerel.GetMenuText("EN"));
+            Assert.True(english.Wait(10000));
+            Assert.Equal(new[] { 0, 0, 0, 0, 50 }, english.Result.Tables.Cast<DataTable>().Select(table => table.Rows.Count));
+            Assert.Equal("Account", english.Result.Tables["MyAccountTable"].Rows[0]["Text"]);
         }
 
         [Fact]
@@ -139,6 +147,14 @@ namespace Tests
             Assert.Equal(new[] { "T-1001:4", "N-5001:1" }, order.Tables["OrderContent"].Rows.Cast<DataRow>().Select(row => row["ItemCode"] + ":" + row["Quantity"]));
             rallerel.DeleteOrderFile(file);
             Assert.False(File.Exists(file));
+
+            File.WriteAllText(file, "<RALLEREL_ORDER_FILE><ORDERDETAILS /><ORDERCONTENT /><ORDERCONTENT><ITEMCODE>T-1001</ITEMCODE><QUANTITY>4</QUANTITY></ORDERCONTENT></RALLEREL_ORDER_FILE>");
+            Task<DataSet> read = Task.Run(() => rallerel.ReadOrderFile(file));
+            Assert.True(read.Wait(10000));
+            Assert.Equal(new[] { "T-1001:4" }, read.Result.Tables["OrderContent"].Rows.Cast<DataRow>().Select(row => row["ItemCode"] + ":" + row["Quantity"]));
+            // A file cut off after its first item is an error, not a one-item order.
+            File.WriteAllText(file, "<RALLEREL_ORDER_FILE><ORDERCONTENT><ITEMCODE>T-1001</ITEMCODE><QUANTITY>4</QUANTITY></ORDERCONTENT><ORDERCONTENT><ITEMCODE>N-5001");
+            Assert.Throws<XmlException>(() => rallerel.ReadOrderFile(file));
         }
 
         [Fact]

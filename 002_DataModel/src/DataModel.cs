@@ -252,10 +252,10 @@ namespace DataModel
                                         // later region in the file is accepted too.
                                         if (insideRallerelMenuFile)
                                         {
-                                            insideRegion = true;
+                                            insideRegion = !reader.IsEmptyElement;
                                             // This loop reads until the closing MAINSCREENTABLE
-                                            // tag. If the file ends first, Read keeps returning
-                                            // false and the tag is never seen.
+                                            // tag. A self-closing region has no such tag, so it
+                                            // is not entered and the table gets no rows.
                                             while (insideRegion)
                                             {
                                                 reader.Read();
@@ -299,7 +299,7 @@ namespace DataModel
                                     case "MANUALTOOTHENTRYTABLE":
                                         if (insideRallerelMenuFile)
                                         {
-                                            insideRegion = true;
+                                            insideRegion = !reader.IsEmptyElement;
                                             while (insideRegion)
                                             {
                                                 reader.Read();
@@ -330,7 +330,7 @@ namespace DataModel
                                     case "NONTOOTHENTRYTABLE":
                                         if (insideRallerelMenuFile)
                                         {
-                                            insideRegion = true;
+                                            insideRegion = !reader.IsEmptyElement;
                                             while (insideRegion)
                                             {
                                                 reader.Read();
@@ -361,7 +361,7 @@ namespace DataModel
                                     case "ORDERHISTORYTABLE":
                                         if (insideRallerelMenuFile)
                                         {
-                                            insideRegion = true;
+                                            insideRegion = !reader.IsEmptyElement;
                                             while (insideRegion)
                                             {
                                                 reader.Read();
@@ -392,7 +392,7 @@ namespace DataModel
                                     case "MYACCOUNTTABLE":
                                         if (insideRallerelMenuFile)
                                         {
-                                            insideRegion = true;
+                                            insideRegion = !reader.IsEmptyElement;
                                             while (insideRegion)
                                             {
                                                 reader.Read();
@@ -444,14 +444,15 @@ namespace DataModel
         /// <summary>
         /// Parses an order file into two tables. OrderDetails always holds exactly one row, created
         /// up front, so its fields are blank when the file lacks them. OrderContent gets one row
-        /// per ORDERCONTENT element. Parse errors are swallowed and the partial result is returned.
+        /// per ORDERCONTENT element. A missing file gives these tables with no items; a parse error
+        /// in an existing file is thrown.
         /// </summary>
         public DataSet readOrderFileXml(string filename)
         {
             Trace.WriteLine(System.Reflection.MethodBase.GetCurrentMethod().Name);
             string currentElement = "";
             string foundText = "";
-            // These hold values across ORDERCONTENT blocks and are never reset between them.
+            // These are cleared at the start of each ORDERCONTENT block.
             string itemCode = "";
             string itemQuantity = "";
 
@@ -501,7 +502,7 @@ namespace DataModel
                                 case "ORDERDETAILS":
                                     if (insideRallerelOrderFile)
                                     {
-                                        insideTable = true;
+                                        insideTable = !reader.IsEmptyElement;
                                         while (insideTable)
                                         {
                                             reader.Read();
@@ -563,7 +564,9 @@ namespace DataModel
                                 case "ORDERCONTENT":
                                     if (insideRallerelOrderFile)
                                     {
-                                        insideTable = true;
+                                        insideTable = !reader.IsEmptyElement;
+                                        itemCode = "";
+                                        itemQuantity = "";
                                         while (insideTable)
                                         {
                                             reader.Read();
@@ -577,7 +580,7 @@ namespace DataModel
                                                     case "ITEMCODE":
                                                         reader.Read();
                                                         itemCode = reader.Value.Trim();
-                                                        if (foundText != "")
+                                                        if (itemCode != "")
                                                         {
                                                             reader.Read();
                                                         }
@@ -585,7 +588,7 @@ namespace DataModel
                                                     case "QUANTITY":
                                                         reader.Read();
                                                         itemQuantity = reader.Value.Trim();
-                                                        if (foundText != "")
+                                                        if (itemQuantity != "")
                                                         {
                                                             reader.Read();
                                                         }
@@ -596,9 +599,8 @@ namespace DataModel
                                             }
                                             // The item row is added only at the closing
                                             // ORDERCONTENT tag, pairing the latest code and
-                                            // quantity. A block without one of them reuses the
-                                            // value from the previous block, or an empty string
-                                            // for the first block.
+                                            // quantity. A block without one of them leaves it
+                                            // empty. A self-closing block adds no row.
                                             if (reader.NodeType == XmlNodeType.EndElement & reader.Name.ToUpper() == "ORDERCONTENT")
                                             {
                                                 insideTable = false;
@@ -620,6 +622,9 @@ namespace DataModel
             {
                 ex.ToString();
                 reader.Close();
+                // Only a missing file gives the blank result. A parse error in an existing file
+                // reaches the caller, so that part of an order is never taken for the whole.
+                if (File.Exists(filename)) throw;
             }
             return output;
         }
