@@ -119,6 +119,8 @@ namespace Tests
             MimePart part = saved.Attachments.OfType<MimePart>().Single();
             Assert.Equal("order.csv", part.FileName);
             Assert.Equal("\"T-1001\",\"4\"", Text(part));
+            // The attachment has been closed, so the order file can be written again.
+            File.WriteAllText(attachment, "\"N-5001\",\"1\"");
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace WebServices
             get { return addressInformation; }
             set
             {
-                addressInformation = null;
+                addressInformation = value;
             }
         }
 
@@ -82,7 +82,7 @@ namespace WebServices
                 {
                     // Columns 0, 1 and 2 follow the header above: product code, description,
                     // quantity.
-                    sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString() + "\",\"" + dr[2].ToString() + "\"");
+                    sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString().Replace("\"", "\"\"") + "\",\"" + dr[2].ToString() + "\"");
                 }
                 // The file is written and attached under the same name, PurchaseOrder.csv, and
                 // each order overwrites it.
@@ -106,6 +106,7 @@ namespace WebServices
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception caught creating and emailing the order.\r\n" + ex.ToString());
+                isOkToStore = false;
                 outcome = "Exception Thrown when creating and emailing the order..\r\n" + ex.ToString();
             }
             return outcome;
@@ -133,7 +134,7 @@ namespace WebServices
             {
                 foreach (DataRow dr in orderDt.Rows)
                 {
-                    sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString() + "\",\"" + dr[2].ToString() + "\"");
+                    sb.AppendLine("\"" + dr[0].ToString() + "\",\"" + dr[1].ToString().Replace("\"", "\"\"") + "\",\"" + dr[2].ToString() + "\"");
                 }
                 File.WriteAllText("C:\\Users\\Public\\Documents\\Rallerel\\Data\\PurchaseOrder.csv", sb.ToString());
                 try
@@ -239,8 +240,11 @@ namespace WebServices
                 string s = Convert.ToString(ex);
                 isOkToStore = false;
             }
-            // Closing the attachment lets the next order write the CSV again.
+            // Closing the attachment lets the next order write the CSV again. Mono's
+            // MailMessage.Dispose leaves attachments open, so they are disposed first.
             message.Attachments.Dispose();
+            message.Dispose();
+            smtpClient.Dispose();
             return returnResult;
         }
 
@@ -355,6 +359,11 @@ namespace WebServices
                     isOkToStore = false;
                     return "Timeout Error connecting to Web Services";
                 }
+                finally
+                {
+                    // The client is closed after each call. A faulted one can only be aborted.
+                    if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
+                }
                 #endregion
             }
             catch (Exception e)
@@ -404,6 +413,11 @@ namespace WebServices
             {
                 Trace.WriteLine("Catalogue Details Fetch failed with a timeout error " + e.ToString());
                 return false;
+            }
+            finally
+            {
+                // The client is closed after each call. A faulted one can only be aborted.
+                if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
             }
             
         }
@@ -460,6 +474,11 @@ namespace WebServices
             {
                 Trace.WriteLine("Customer Details Fetch failed with an error " + e.ToString());
                 return false;
+            }
+            finally
+            {
+                // The client is closed after each call. A faulted one can only be aborted.
+                if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
             }
         }
 
@@ -611,6 +630,10 @@ namespace WebServices
             string destinationFileName = Path.Combine(Path.GetDirectoryName(attachmentFullFilename), "mymessage.eml");
             
             message.Save(destinationFileName);
+            // The attachment is closed before the launch, which may throw, so the CSV can be
+            // written again.
+            message.Attachments.Dispose();
+            message.Dispose();
 
             // Starting a file path opens it with its registered handler. true is returned once the
             // launch returns, and launch failures throw.
