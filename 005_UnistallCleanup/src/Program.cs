@@ -30,17 +30,17 @@ namespace UnistallCleanup
                 }
                 try
                 {
-                    // Directory.Delete without recursion throws if subfolders remain; only
-                    // top-level files are removed first.
-                    if (Directory.Exists(path)) { Array.ForEach(Directory.GetFiles(path), File.Delete); Directory.Delete(path); Console.WriteLine("License Information has been deleted."); }
-                    // After Data is removed, its parent Rallerel folder is deleted too, which
-                    // succeeds only if that folder is then empty.
-                    if (Directory.Exists(path2)) { Array.ForEach(Directory.GetFiles(path2), File.Delete); Directory.Delete(path2); path2 = path2.Replace(@"\Data", ""); Directory.Delete(path2); Console.WriteLine("Data Files and History have been deleted."); }
+                    // Each folder is deleted with its subfolders.
+                    if (Directory.Exists(path)) { Array.ForEach(Directory.GetFiles(path), File.Delete); Directory.Delete(path, true); Console.WriteLine("License Information has been deleted."); }
+                    // After Data is removed, its parent Rallerel folder is deleted too, but only
+                    // if it is there and then empty.
+                    if (Directory.Exists(path2)) { Array.ForEach(Directory.GetFiles(path2), File.Delete); Directory.Delete(path2, true); path2 = path2.Replace(@"\Data", ""); if (Directory.Exists(path2) && Directory.GetFileSystemEntries(path2).Length == 0) Directory.Delete(path2); Console.WriteLine("Data Files and History have been deleted."); }
                     Console.WriteLine("Press any key to finish");
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Any failure stops the remaining deletions and is not reported.
+                    // Any failure stops the remaining deletions and is reported.
+                    Console.WriteLine("Not all data could be deleted: " + ex.Message);
                     Console.WriteLine("Press any key to finish");
                 }
             }
