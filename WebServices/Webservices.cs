@@ -1,13 +1,9 @@
 using System;
 using System.Data;
-using System.Threading;
 using System.Diagnostics;
-using System.Security.Cryptography.X509Certificates;
 using System.Net;
 using System.Net.Mail;
 using WebServices.DSDWebCommerceService;
-using System.Diagnostics.Eventing.Reader;
-using System.Reflection;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
@@ -22,7 +18,7 @@ namespace WebServices
     {
         CustomerList addressInformation = new CustomerList();
 
-        //Nothing but 2 properties for running error flags XD.
+        // The outcome flags of the last call, read through the properties below.
         private bool webServiceResult;
         private bool emailResult;
         private bool isOkToStore;
@@ -193,9 +189,8 @@ namespace WebServices
                 isOkToStore = true;
                 returnResult = true;
             }
-            catch (SmtpException e)
+            catch (SmtpException)
             {
-                string s = Convert.ToString(e);
                 isOkToStore = false;
             }
             return returnResult;
@@ -235,9 +230,8 @@ namespace WebServices
                 isOkToStore = true;
                 returnResult = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = Convert.ToString(ex);
                 isOkToStore = false;
             }
             // Closing the attachment lets the next order write the CSV again. Mono's
@@ -305,8 +299,7 @@ namespace WebServices
                     attribute = doc.CreateAttribute("LineGUID");
                     // Each line gets a new GUID on every call. Posting the same order twice
                     // therefore repeats the OrderGUID but gives different LineGUIDs.
-                    Guid gl = System.Guid.NewGuid();
-                    attribute.Value = Convert.ToString(gl);
+                    attribute.Value = Convert.ToString(Guid.NewGuid());
                     subNode.Attributes.Append(attribute);
 
                     attribute = doc.CreateAttribute("InventColourID");
@@ -320,9 +313,8 @@ namespace WebServices
                     node.AppendChild(subNode);
                 }
                 XmlElement xmlOrderNode = doc.DocumentElement;
-                var c = new DSDWebCommerceServiceSoapClient();
-                var logResult = new XElement("Root");
-                logResult = xmlOrderNode.GetXElement();
+                var client = new DSDWebCommerceServiceSoapClient();
+                var logResult = xmlOrderNode.GetXElement();
                 sw.Stop();
 
                 #region dsdwscalls
@@ -336,13 +328,13 @@ namespace WebServices
                 {
                     if (isLog)
                     {
-                        webServiceResult = c.CreateExportSalesLog("user1", logResult);
+                        webServiceResult = client.CreateExportSalesLog("user1", logResult);
                     }
                     else
                     {
                         // The basket call's result is not checked, so reaching the next line
                         // without an exception counts as success.
-                        c.CreateSalesBasket("user1", orderReference, logResult);            
+                        client.CreateSalesBasket("user1", orderReference, logResult);            
                         webServiceResult = true;
                     }
                     output = output + " : " + sw.Elapsed.TotalSeconds.ToString();
@@ -350,7 +342,7 @@ namespace WebServices
                     output = output + " : " + sw.Elapsed.TotalSeconds.ToString() + " : ";
                     // IsOkToStore ends true only after a basket post. A sales log post leaves it
                     // false even when the service accepted the log.
-                    isOkToStore = isLog ? false : true;
+                    isOkToStore = !isLog;
                     return "Order Placed - " + output;
                 }
                 catch (TimeoutException e)
@@ -362,7 +354,7 @@ namespace WebServices
                 finally
                 {
                     // The client is closed after each call. A faulted one can only be aborted.
-                    if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
+                    if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close();
                 }
                 #endregion
             }
@@ -383,17 +375,15 @@ namespace WebServices
             XmlAttribute attribute = doc.CreateAttribute("CatalogueID");
             attribute.Value = catalogueNumber;
             node.Attributes.Append(attribute);
-            node.Attributes.Append(attribute);
             doc.AppendChild(node);
             xmlRequestNode = doc.DocumentElement;
-            var c = new DSDWebCommerceServiceSoapClient();
-            var requestResult = new XElement("Root");
-            requestResult = xmlRequestNode.GetXElement();
+            var client = new DSDWebCommerceServiceSoapClient();
+            var requestResult = xmlRequestNode.GetXElement();
             try
             {
                 // Only TimeoutException is caught here. Any other failure, including a file error,
                 // reaches the caller instead of returning false.
-                XElement s = c.GetRetailCatalogue("user1", requestResult);
+                XElement response = client.GetRetailCatalogue("user1", requestResult);
 
                 if (File.Exists(Path.Combine(path, "catBak.xml")))
                     File.Delete(Path.Combine(path, "catBak.xml"));
@@ -404,7 +394,7 @@ namespace WebServices
                 // holds only this response.
                 using (StreamWriter sw = new StreamWriter(Path.Combine(path, "cat.xml"), true))
                 {
-                    sw.WriteLine(s.GetXmlNode().OuterXml);
+                    sw.WriteLine(response.GetXmlNode().OuterXml);
                 }
                 return true;
 
@@ -417,7 +407,7 @@ namespace WebServices
             finally
             {
                 // The client is closed after each call. A faulted one can only be aborted.
-                if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
+                if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close();
             }
             
         }
@@ -439,13 +429,12 @@ namespace WebServices
             node.Attributes.Append(attribute);
             doc.AppendChild(node);
             xmlRequestNode = doc.DocumentElement;
-            var c = new DSDWebCommerceServiceSoapClient();
-            var requestResult = new XElement("Root");
-            requestResult = xmlRequestNode.GetXElement();
+            var client = new DSDWebCommerceServiceSoapClient();
+            var requestResult = xmlRequestNode.GetXElement();
             try
             {
                 // Unlike FetchProductCatalogue, every exception below gives false.
-                XElement s = c.GetRetailCustomerDetails("user1", requestResult);
+                XElement response = client.GetRetailCustomerDetails("user1", requestResult);
                 // This uses the same rotation as the catalogue. userBak.xml is removed so
                 // File.Move can succeed, and user.xml is replaced only after the service call has
                 // returned.
@@ -456,7 +445,7 @@ namespace WebServices
 
                 using (StreamWriter sw = new StreamWriter(Path.Combine(path, "user.xml"), true))
                 {
-                    sw.WriteLine(s.GetXmlNode().OuterXml);
+                    sw.WriteLine(response.GetXmlNode().OuterXml);
                 }
                 return true;
             }
@@ -478,7 +467,7 @@ namespace WebServices
             finally
             {
                 // The client is closed after each call. A faulted one can only be aborted.
-                if (c.State == System.ServiceModel.CommunicationState.Faulted) c.Abort(); else c.Close();
+                if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close();
             }
         }
 
@@ -518,7 +507,7 @@ namespace WebServices
                         // The match ignores case: "Yes" or "YES" gives true, and anything else,
                         // including an empty value, gives false. Primary and DGN follow the same
                         // rule.
-                        addressInformation.Blocked = customerNode.Attributes.GetNamedItem("Blocked").Value.ToString().ToUpper() == "YES";
+                        addressInformation.Blocked = customerNode.Attributes.GetNamedItem("Blocked").Value.ToUpper() == "YES";
                         addressInformation.CatalogueID = customerNode.Attributes.GetNamedItem("CatalogueID").Value;
                         addressInformation.CatalogueDate = customerNode.Attributes.GetNamedItem("CatalogueLastUpdate").Value;
                         addressInformation.Error = customerNode.Attributes.GetNamedItem("Error").Value;
@@ -531,7 +520,7 @@ namespace WebServices
                             // Distributor leave DistributorID empty. When a later attribute is
                             // missing, the remaining fields keep the values from the previous
                             // read.
-                            addressInformation.DistributorID = customerNode.Attributes.GetNamedItem("Distributor").Value.ToString();
+                            addressInformation.DistributorID = customerNode.Attributes.GetNamedItem("Distributor").Value;
                             if (addressInformation.DistributorID == "")
                             {
                                 addressInformation.IsDistribution = false;
@@ -540,11 +529,11 @@ namespace WebServices
                             {
                                 addressInformation.IsDistribution = true;
                             }
-                            addressInformation.DistributorName = customerNode.Attributes.GetNamedItem("DistributorName").Value.ToString();
-                            addressInformation.DistributorEmail = customerNode.Attributes.GetNamedItem("DistributorEmail").Value.ToString();
-                            addressInformation.DistributorPhone = customerNode.Attributes.GetNamedItem("DistributorPhone").Value.ToString();
-                            addressInformation.UpdateUrl = customerNode.Attributes.GetNamedItem("VersionUpdateLink").Value.ToString();
-                            addressInformation.LatestVersion = customerNode.Attributes.GetNamedItem("VersionUpdateNumber").Value.ToString();
+                            addressInformation.DistributorName = customerNode.Attributes.GetNamedItem("DistributorName").Value;
+                            addressInformation.DistributorEmail = customerNode.Attributes.GetNamedItem("DistributorEmail").Value;
+                            addressInformation.DistributorPhone = customerNode.Attributes.GetNamedItem("DistributorPhone").Value;
+                            addressInformation.UpdateUrl = customerNode.Attributes.GetNamedItem("VersionUpdateLink").Value;
+                            addressInformation.LatestVersion = customerNode.Attributes.GetNamedItem("VersionUpdateNumber").Value;
                         }
                         catch
                         {
@@ -563,16 +552,15 @@ namespace WebServices
                             // addresses leave it at 2, matching CustomerDataList.Count.
                             addressInformation.Count += 1;
                             CustomerData customerData = new CustomerData();
-                            String xs = addressNode.Attributes.GetNamedItem("GUID").Value;
-                            customerData.Guid = xs;
+                            customerData.Guid = addressNode.Attributes.GetNamedItem("GUID").Value;
                             customerData.Primary = addressNode.Attributes.GetNamedItem("Primary").Value.ToUpper() == "YES";
                             customerData.Dgn = addressNode.Attributes.GetNamedItem("DGN").Value.ToUpper() == "YES";
-                            customerData.AddressName = addressNode.Attributes.GetNamedItem("AddressName").Value.ToString();
-                            customerData.Street = addressNode.Attributes.GetNamedItem("Street").Value.ToString();
-                            customerData.City = addressNode.Attributes.GetNamedItem("City").Value.ToString();
-                            customerData.Postcode = addressNode.Attributes.GetNamedItem("Postcode").Value.ToString();
-                            customerData.County = addressNode.Attributes.GetNamedItem("County").Value.ToString();
-                            customerData.Country = addressNode.Attributes.GetNamedItem("Country").Value.ToString();
+                            customerData.AddressName = addressNode.Attributes.GetNamedItem("AddressName").Value;
+                            customerData.Street = addressNode.Attributes.GetNamedItem("Street").Value;
+                            customerData.City = addressNode.Attributes.GetNamedItem("City").Value;
+                            customerData.Postcode = addressNode.Attributes.GetNamedItem("Postcode").Value;
+                            customerData.County = addressNode.Attributes.GetNamedItem("County").Value;
+                            customerData.Country = addressNode.Attributes.GetNamedItem("Country").Value;
 
                             addressInformation.CustomerDataList.Add(customerData);
                         }
@@ -645,7 +633,7 @@ namespace WebServices
 
    
     // conversion between XElement and XmlNode
-    public static class MyExtensions
+    public static class XmlConversionExtensions
     {
         public static XElement GetXElement(this XmlNode node)
         {
