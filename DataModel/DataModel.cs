@@ -181,7 +181,7 @@ namespace DataModel
             string endTagWanted = "";
             bool insideRallerelMenuFile = false;
             bool insideRegion = false;
-            int tempInt = 0;
+            int textIndex = 0;
             int i;
 
             output.Tables.Add("MainScreenTable");
@@ -195,13 +195,6 @@ namespace DataModel
             string[] nonToothEntryTable = new string[20];
             string[] orderHistoryTable = new string[20];
             string[] myAccountTable = new string[50];
-
-
-            output.Tables["MainScreenTable"].TableName = "MainScreenTable";
-            output.Tables["ManualToothEntryTable"].TableName = "ManualToothEntryTable";
-            output.Tables["NonToothEntryTable"].TableName = "NonToothEntryTable";
-            output.Tables["OrderHistoryTable"].TableName = "OrderHistoryTable";
-            output.Tables["MyAccountTable"].TableName = "MyAccountTable";
 
 
             output.Tables["MainScreenTable"].Columns.Add("Text");
@@ -269,13 +262,13 @@ namespace DataModel
                                                         // Element names are expected as TEXT plus a
                                                         // three-digit index, e.g. TEXT007 gives 7. This
                                                         // table holds 20 slots, so indexes run 1 to 20.
-                                                        tempInt = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
+                                                        textIndex = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
                                                         reader.Read();
                                                         // The index is one-based: TEXT001 fills slot 0. The
                                                         // value read is the child text node, trimmed. A text
                                                         // index outside the array throws, and the catch
                                                         // below returns whatever tables were already filled.
-                                                        mainScreenTable[tempInt - 1] = reader.Value.Trim();
+                                                        mainScreenTable[textIndex - 1] = reader.Value.Trim();
                                                         if (endTagWanted != "")
                                                         {
                                                             reader.Read();
@@ -307,9 +300,9 @@ namespace DataModel
                                                 {
                                                     if (reader.Name.ToUpper().Substring(0, 4) == "TEXT")
                                                     {
-                                                        tempInt = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
+                                                        textIndex = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
                                                         reader.Read();
-                                                        manualToothEntryTable[tempInt - 1] = reader.Value.Trim();
+                                                        manualToothEntryTable[textIndex - 1] = reader.Value.Trim();
                                                         if (endTagWanted != "")
                                                         {
                                                             reader.Read();
@@ -338,9 +331,9 @@ namespace DataModel
                                                 {
                                                     if (reader.Name.ToUpper().Substring(0, 4) == "TEXT")
                                                     {
-                                                        tempInt = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
+                                                        textIndex = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
                                                         reader.Read();
-                                                        nonToothEntryTable[tempInt - 1] = reader.Value.Trim();
+                                                        nonToothEntryTable[textIndex - 1] = reader.Value.Trim();
                                                         if (endTagWanted != "")
                                                         {
                                                             reader.Read();
@@ -369,9 +362,9 @@ namespace DataModel
                                                 {
                                                     if (reader.Name.ToUpper().Substring(0, 4) == "TEXT")
                                                     {
-                                                        tempInt = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
+                                                        textIndex = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
                                                         reader.Read();
-                                                        orderHistoryTable[tempInt - 1] = reader.Value.Trim();
+                                                        orderHistoryTable[textIndex - 1] = reader.Value.Trim();
                                                         if (endTagWanted != "")
                                                         {
                                                             reader.Read();
@@ -402,9 +395,9 @@ namespace DataModel
                                                     {
                                                         // Same TEXTnnn scheme as the other regions, but this
                                                         // one is bounded by the 50-slot array.
-                                                        tempInt = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
+                                                        textIndex = Convert.ToInt32(reader.Name.ToUpper().Substring(4, 3));
                                                         reader.Read();
-                                                        myAccountTable[tempInt - 1] = reader.Value.Trim();
+                                                        myAccountTable[textIndex - 1] = reader.Value.Trim();
                                                         if (endTagWanted != "")
                                                         {
                                                             reader.Read();
@@ -432,9 +425,8 @@ namespace DataModel
                     }
                     reader.Close();
                 }
-                catch (Exception ex)
+                catch
                 {
-                    ex.ToString();
                     reader.Close();
                 }
             }
@@ -464,8 +456,6 @@ namespace DataModel
             output.Tables.Add("OrderDetails");
             output.Tables.Add("OrderContent");
 
-            output.Tables["OrderDetails"].TableName = "OrderDetails";
-            output.Tables["OrderContent"].TableName = "OrderContent";
             output.Tables["OrderDetails"].Columns.Add("OrderReference");
             output.Tables["OrderDetails"].Columns.Add("InvoiceAddress");
             output.Tables["OrderDetails"].Columns.Add("DeliveryAddress");
@@ -618,9 +608,8 @@ namespace DataModel
 
                 reader.Close();
             }
-            catch (Exception ex)
+            catch
             {
-                ex.ToString();
                 reader.Close();
                 // Only a missing file gives the blank result. A parse error in an existing file
                 // reaches the caller, so that part of an order is never taken for the whole.
