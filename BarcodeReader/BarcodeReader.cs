@@ -19,9 +19,9 @@ namespace BarcodeReader
             try
             {
                 System.Diagnostics.Trace.WriteLine("Read Barcode Data from Reader - IsPresent");
-                int itemCount = Opticon.csp2.ClearData();
+                int returnCode = Opticon.csp2.ClearData();
                 // A negative result means the clear failed; zero or more counts as success.
-                if (itemCount < 0)
+                if (returnCode < 0)
                 {
                     return false;
                 }
@@ -41,8 +41,8 @@ namespace BarcodeReader
             {
                 System.Diagnostics.Trace.WriteLine("Read Barcode Data from Reader - IsPresent");
                 // Sets the scanner's clock to the local time of this machine.
-                int itemCount = Opticon.csp2.SetTime(System.DateTime.Now);
-                if (itemCount < 0)
+                int returnCode = Opticon.csp2.SetTime(System.DateTime.Now);
+                if (returnCode < 0)
                 {
                     return false;
                 }
@@ -164,11 +164,11 @@ namespace BarcodeReader
                     returnCode = Opticon.csp2.GetPacket(out OutPacket, i);
                     // Writes one line per stored barcode, in packet index order from 0 to the
                     // count minus 1.
-                    outBarcodesFile.AppendLine(String.Format("{0}", OutPacket.strBarData));
+                    outBarcodesFile.AppendLine(OutPacket.strBarData);
                     Trace.WriteLine(String.Format("{0}, {1}, {2}, {3}", i + 1, OutPacket.strBarData, OutPacket.dtTimestamp, OutPacket.strId));
-                };
+                }
                 Trace.WriteLine(outBarcodesFile);
-            };
+            }
             return outBarcodesFile;
         }
         //===============================================================================
