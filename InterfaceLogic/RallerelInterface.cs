@@ -518,8 +518,8 @@ namespace InterfaceLogic
             // "12345" on the lines after it.
             if (!File.Exists(Path.Combine(appPath, "settings.txt")))
             {
-                string blah = "\r\n" + defaultStore + "\r\n3\r\n12345";
-                File.WriteAllText (Path.Combine(appPath, "settings.txt"), blah);
+                string settingsText = "\r\n" + defaultStore + "\r\n3\r\n12345";
+                File.WriteAllText (Path.Combine(appPath, "settings.txt"), settingsText);
             }
             
             // The data folder is created after the settings file is written. The file therefore

@@ -14,27 +14,27 @@ namespace UnistallCleanup
             if (Console.ReadKey().Key.ToString().ToUpper() == "Y")
             {
                 Console.WriteLine("");
-                string path="", path2="";
+                string appPath="", dataPath="";
                 try
                 {
                     var pDir = Environment.GetEnvironmentVariable("PUBLIC");
-                    path2 = Path.Combine(pDir, @"Documents\Rallerel\Data");
-                    path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Rallerel\Barcode Ordering";
+                    dataPath = Path.Combine(pDir, @"Documents\Rallerel\Data");
+                    appPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Rallerel\Barcode Ordering";
                 }
                 catch {
                     // Fallback when PUBLIC is unset, since Path.Combine then throws on a null
                     // first argument.
                     var pDir = Environment.GetEnvironmentVariable("ALLUSERSPROFILE");
-                    path2 = Path.Combine(pDir, @"Documents\Rallerel\Data");
-                    path = Path.Combine(pDir, @"Application Data\Rallerel\Barcode Ordering");
+                    dataPath = Path.Combine(pDir, @"Documents\Rallerel\Data");
+                    appPath = Path.Combine(pDir, @"Application Data\Rallerel\Barcode Ordering");
                 }
                 try
                 {
                     // Each folder is deleted with its subfolders.
-                    if (Directory.Exists(path)) { Array.ForEach(Directory.GetFiles(path), File.Delete); Directory.Delete(path, true); Console.WriteLine("License Information has been deleted."); }
+                    if (Directory.Exists(appPath)) { Array.ForEach(Directory.GetFiles(appPath), File.Delete); Directory.Delete(appPath, true); Console.WriteLine("License Information has been deleted."); }
                     // After Data is removed, its parent Rallerel folder is deleted too, but only
                     // if it is there and then empty.
-                    if (Directory.Exists(path2)) { Array.ForEach(Directory.GetFiles(path2), File.Delete); Directory.Delete(path2, true); path2 = path2.Replace(@"\Data", ""); if (Directory.Exists(path2) && Directory.GetFileSystemEntries(path2).Length == 0) Directory.Delete(path2); Console.WriteLine("Data Files and History have been deleted."); }
+                    if (Directory.Exists(dataPath)) { Array.ForEach(Directory.GetFiles(dataPath), File.Delete); Directory.Delete(dataPath, true); dataPath = dataPath.Replace(@"\Data", ""); if (Directory.Exists(dataPath) && Directory.GetFileSystemEntries(dataPath).Length == 0) Directory.Delete(dataPath); Console.WriteLine("Data Files and History have been deleted."); }
                     Console.WriteLine("Press any key to finish");
                 }
                 catch (Exception ex)
